@@ -1,0 +1,53 @@
+using UnityEngine;
+
+public class BiomeMapTextureGenerator : MonoBehaviour {
+
+	public Renderer textureRenderer;
+	public int width, height;
+	public float scale;
+
+	[Range (0, 1)]
+	public float hillsThreshold;
+	[Range (0, 1)]
+	public float mountainsThreshold;
+
+	public void DrawNoiseMap(float[,] noiseMap) {
+		Texture2D texture = new Texture2D (width, height);
+
+		Color[] colorMap = new Color[width * height];
+		for (int i = 0; i < width; i++) {
+			for (int j = 0; j < height; j++) {
+				if (noiseMap [i, j] < hillsThreshold) {
+					colorMap [i * height + j] = Color.yellow;
+				} else if (noiseMap [i, j] < mountainsThreshold) {
+					colorMap [i * height + j] = Color.red;
+				} else {
+					colorMap [i * height + j] = Color.green;
+				}
+					
+			}
+		}
+
+		texture.SetPixels (colorMap);
+		texture.Apply ();
+
+		textureRenderer.sharedMaterial.mainTexture = texture;
+		textureRenderer.transform.localScale = new Vector3 (width, 1, height);
+	}
+
+	float s = 0;
+
+	// Use this for initialization
+	void Start () {
+		DrawNoiseMap(Noise.GenerateBiomeMap(width, height, scale));
+	}
+
+	void Update() {
+
+		if (s != scale) {
+			
+			DrawNoiseMap(Noise.GenerateBiomeMap(width, height, scale));
+		}
+		s = scale;
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+public class FollowPlayerLight : MonoBehaviour
+{
+    public PlayerControls player;
+
+    
+    void Start()
+    {
+        this.gameObject.GetComponent<Light>().range = 20;
+        this.gameObject.GetComponent<Light>().intensity = 3f;
+        this.transform.position = player.transform.position;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        this.transform.position = player.transform.position;
+    }
+}
