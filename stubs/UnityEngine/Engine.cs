@@ -135,10 +135,10 @@ namespace StandIn
 			{
 				if (toDestroy[i] is Component component && !component.destroyed)
 				{
-					component.destroyed = true;
-					component.gameObject.components.Remove(component);
+					component.owner.components.Remove(component);
 					components.Remove(component);
 					Send(component, "OnDestroy");
+					component.destroyed = true;
 				}
 			}
 			toDestroy.Clear();

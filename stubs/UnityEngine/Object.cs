@@ -54,7 +54,10 @@ namespace UnityEngine
 
 	public class Component : Object
 	{
-		public GameObject gameObject { get; internal set; }
+		internal GameObject owner;
+
+		// As in the engine, a destroyed component no longer reaches its GameObject.
+		public GameObject gameObject => destroyed ? throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.") : owner;
 
 		public Transform transform => gameObject.transform;
 
@@ -71,6 +74,13 @@ namespace UnityEngine
 		internal virtual Component Clone()
 		{
 			return (Component)MemberwiseClone();
+		}
+	}
+
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message)
+		{
 		}
 	}
 
@@ -96,7 +106,7 @@ namespace UnityEngine
 		public GameObject(string name)
 		{
 			this.name = name;
-			transform = new Transform { gameObject = this, name = name };
+			transform = new Transform { owner = this, name = name };
 			Engine.Add(this);
 		}
 
@@ -114,7 +124,7 @@ namespace UnityEngine
 
 		internal void Attach(Component component)
 		{
-			component.gameObject = this;
+			component.owner = this;
 			component.name = name;
 			components.Add(component);
 			Engine.Add(component);
