@@ -375,20 +375,20 @@ public class SurfaceGenerator : MonoBehaviour
 
 		if (pos.x >= -chunkSize / 2 + 1 - sewSizeX / 2)
 		{
-			position.x = ((int)pos.x + chunkSize / 2 - 1 + sewSizeX / 2) / (chunkSize + sewSizeX);
+			position.x = ((int)pos.x + chunkSize / 2 - 1 + sewSizeX / 2) / (chunkSize + sewSizeX - 2);
 		}
 		else
 		{
-			position.x = ((int)pos.x - chunkSize / 2 - sewSizeX / 2) / (chunkSize + sewSizeX);
+			position.x = ((int)pos.x - chunkSize / 2 - sewSizeX / 2) / (chunkSize + sewSizeX - 2);
 		}
 
 		if (pos.z >= -chunkSize / 2 + 1 - sewSizeZ / 2)
 		{
-			position.y = ((int)pos.z + chunkSize / 2 - 1 + sewSizeZ / 2) / (chunkSize + sewSizeZ);
+			position.y = ((int)pos.z + chunkSize / 2 - 1 + sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
 		}
 		else
 		{
-			position.y = ((int)pos.z - chunkSize / 2 - sewSizeZ / 2) / (chunkSize + sewSizeZ);
+			position.y = ((int)pos.z - chunkSize / 2 - sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
 		}
 
 		return position;
