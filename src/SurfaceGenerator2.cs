@@ -456,20 +456,20 @@ public class SurfaceGenerator2 : MonoBehaviour
         //Account for extra bits of mesh
         if (pos.x >= -chunkSize / 2 + 1 - sewSizeX / 2)
         {
-            chunkCoord.x = ((int)pos.x + chunkSize / 2 - 1 + sewSizeX / 2) / (chunkSize + sewSizeX);
+            chunkCoord.x = ((int)pos.x + chunkSize / 2 - 1 + sewSizeX / 2) / (chunkSize + sewSizeX - 2);
         }
         else
         {
-            chunkCoord.x = ((int)pos.x - chunkSize / 2 - sewSizeX / 2) / (chunkSize + sewSizeX);
+            chunkCoord.x = ((int)pos.x - chunkSize / 2 - sewSizeX / 2) / (chunkSize + sewSizeX - 2);
         }
 
         if (pos.z >= -chunkSize / 2 + 1 - sewSizeZ / 2)
         {
-            chunkCoord.y = ((int)pos.z + chunkSize / 2 - 1 + sewSizeZ / 2) / (chunkSize + sewSizeZ);
+            chunkCoord.y = ((int)pos.z + chunkSize / 2 - 1 + sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
         }
         else
         {
-            chunkCoord.y = ((int)pos.z - chunkSize / 2 - sewSizeZ / 2) / (chunkSize + sewSizeZ);
+            chunkCoord.y = ((int)pos.z - chunkSize / 2 - sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
         }
         return chunkCoord;
     }
