@@ -71,9 +71,10 @@ public static class CaveScenes
 			CaveMapGeneratorObject generator = CaveObject(use3D);
 			Engine.Run(1);
 			Print($"Cave generator object, use3D {use3D}", generator.gameObject, SceneParts.Map<Array>(generator.mapGen));
+			generator.dimensions += 2;
 			Engine.PressMouse(1);
 			Engine.Run(1);
-			Print("  after a right-click", generator.gameObject, SceneParts.Map<Array>(generator.mapGen));
+			Print("  dimensions + 2, then a right-click", generator.gameObject, SceneParts.Map<Array>(generator.mapGen));
 		}
 	}
 

@@ -159,7 +159,7 @@ namespace StandIn
 				}
 				messages[(type, name)] = method;
 			}
-			method?.Invoke(component, null);
+			method?.Invoke(component, BindingFlags.DoNotWrapExceptions, null, null, null);
 		}
 	}
 }

@@ -54,6 +54,9 @@ public class CaveMapGeneratorObject : MonoBehaviour {
 					(mapGen as CaveMapGenerator2D).SetDimensions (dimensions, dimensions);
 				}
 			} else {
+				if (!mapGen) {
+					mapGen = gameObject.AddComponent (typeof(CaveMapGenerator3D)) as CaveMapGenerator3D;
+				}
 				if (useRandomDimensions) {
 					(mapGen as CaveMapGenerator3D).SetDimensions (UnityEngine.Random.Range (100, 300), UnityEngine.Random.Range (100, 300), UnityEngine.Random.Range (100, 300));
 				} else {

@@ -37,9 +37,9 @@ public class CaveMeshGenerator2D : CaveMeshGenerator {
 				float y = 0;
 
 				if (useNoise) {
-					x = Normalize01(x * noiseScale, -width / 2, - width / 2 + width - 1);
-					z = Normalize01(z * noiseScale, -height / 2, -height / 2 + height - 1);
-					y = Mathf.PerlinNoise (x + xOffset, z + zOffset);
+					float noiseX = Normalize01(x * noiseScale, -width / 2, - width / 2 + width - 1);
+					float noiseZ = Normalize01(z * noiseScale, -height / 2, -height / 2 + height - 1);
+					y = Mathf.PerlinNoise (noiseX + xOffset, noiseZ + zOffset);
 				}
 				Vector3 vertex;
 
