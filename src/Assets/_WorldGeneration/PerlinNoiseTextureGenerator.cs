@@ -34,7 +34,7 @@ public class PerlinNoiseTextureGenerator : MonoBehaviour
             for (int y = 0; y < height; y++)
             {
                 float sample = Mathf.PerlinNoise((float)x / scale, (float)y / scale);
-                pixels[x * height + y] = new Color(sample, sample, sample);
+                pixels[y * width + x] = new Color(sample, sample, sample);
             }
         }
 

@@ -18,11 +18,11 @@ public class BiomeMapTextureGenerator : MonoBehaviour {
 		for (int i = 0; i < width; i++) {
 			for (int j = 0; j < height; j++) {
 				if (noiseMap [i, j] < hillsThreshold) {
-					colorMap [i * height + j] = Color.yellow;
+					colorMap [j * width + i] = Color.yellow;
 				} else if (noiseMap [i, j] < mountainsThreshold) {
-					colorMap [i * height + j] = Color.red;
+					colorMap [j * width + i] = Color.red;
 				} else {
-					colorMap [i * height + j] = Color.green;
+					colorMap [j * width + i] = Color.green;
 				}
 					
 			}
