@@ -45,11 +45,6 @@ namespace UnityEngine
 		{
 			return Engine.Components.OfType<T>().FirstOrDefault(component => (component as Component).gameObject.activeInHierarchy);
 		}
-
-		public override string ToString()
-		{
-			return name;
-		}
 	}
 
 	public class Component : Object
@@ -98,10 +93,6 @@ namespace UnityEngine
 		public bool activeSelf { get; private set; } = true;
 
 		public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name)
 		{

@@ -182,9 +182,7 @@ namespace UnityEngine
 
 	public enum FogMode
 	{
-		Linear = 1,
-		Exponential,
-		ExponentialSquared
+		Linear = 1
 	}
 
 	public static class RenderSettings
