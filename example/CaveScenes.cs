@@ -59,8 +59,9 @@ public static class CaveScenes
 	{
 		Engine.Reset();
 		CaveMapGenerator3D mapGen = Cave3D();
+		GameObject cave = mapGen.gameObject;
 		Engine.Run(1);
-		Print("3D cave", mapGen.gameObject, SceneParts.Map<int[,,]>(mapGen));
+		Print("3D cave", cave, SceneParts.Map<int[,,]>(mapGen));
 	}
 
 	public static void RunCaveObject()
