@@ -782,6 +782,88 @@ public class SurfaceGenerator2 : MonoBehaviour
                     }
                 }
             }
+            if (index < chunkSize * sewSizeZ * sqrt * (sqrt - 1))
+            {
+                chunk = index / (chunkSize * sewSizeZ);
+                chunkIndex = chunk / (sqrt - 1) * sqrt + chunk % (sqrt - 1);
+                x = index / sewSizeZ % chunkSize;
+                z = index % sewSizeZ;
+
+                float bottomHeight = NoiseHeight(chunkIndex, x, z + (chunkSize - 1));
+                float topHeight = NoiseHeight(chunkIndex + 1, x, z - (sewSizeZ - 1));
+
+                posX = x + (sewSizeX + chunkSize - 2) * positions[chunkIndex].x - (chunkSize / 2 - 1);
+                posZ = positions[chunkIndex].y * (chunkSize - 1) + chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1);
+
+                float t = (float)z / (float)(sewSizeZ - 1);
+                vsVertices[index] = new Vector3(posX, (1 - t) * bottomHeight + t * topHeight, posZ);
+
+                if (chunk == 0)
+                {
+                    if ((z + 1) % sewSizeZ != 0 && (x + 1) % chunkSize != 0)
+                    {
+                        int i = index * 6 - 6 * x;
+
+                        vsTriangles[i + 0] = index;
+                        vsTriangles[i + 1] = index + 1;
+                        vsTriangles[i + 2] = index + sewSizeZ;
+                        vsTriangles[i + 3] = index + sewSizeZ;
+                        vsTriangles[i + 4] = index + 1;
+                        vsTriangles[i + 5] = index + sewSizeZ + 1;
+                    }
+                }
+            }
+            if (index < sewSizeX * sewSizeZ * (sqrt - 1) * (sqrt - 1))
+            {
+                chunk = index / (sewSizeX * sewSizeZ);
+                chunkIndex = chunk / (sqrt - 1) * sqrt + chunk % (sqrt - 1);
+                x = index / sewSizeZ % sewSizeX;
+                z = index % sewSizeZ;
+
+                float tX = (float)x / (float)(sewSizeX - 1);
+                float bottomHeight = (1 - tX) * NoiseHeight(chunkIndex, x + (chunkSize - 1), z + (chunkSize - 1)) + tX * NoiseHeight(chunkIndex + sqrt, x - (sewSizeX - 1), z + (chunkSize - 1));
+                float topHeight = (1 - tX) * NoiseHeight(chunkIndex + 1, x + (chunkSize - 1), z - (sewSizeZ - 1)) + tX * NoiseHeight(chunkIndex + sqrt + 1, x - (sewSizeX - 1), z - (sewSizeZ - 1));
+
+                posX = positions[chunkIndex].x * (chunkSize - 1) + chunkSize / 2 + x + positions[chunkIndex].x * (sewSizeX - 1);
+                posZ = positions[chunkIndex].y * (chunkSize - 1) + chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1);
+
+                float t = (float)z / (float)(sewSizeZ - 1);
+                dsVertices[index] = new Vector3(posX, (1 - t) * bottomHeight + t * topHeight, posZ);
+
+                if (chunk == 0)
+                {
+                    if ((z + 1) % sewSizeZ != 0 && (x + 1) % sewSizeX != 0)
+                    {
+                        int i = index * 6 - 6 * x;
+
+                        dsTriangles[i + 0] = index;
+                        dsTriangles[i + 1] = index + 1;
+                        dsTriangles[i + 2] = index + sewSizeZ;
+                        dsTriangles[i + 3] = index + sewSizeZ;
+                        dsTriangles[i + 4] = index + 1;
+                        dsTriangles[i + 5] = index + sewSizeZ + 1;
+                    }
+                }
+            }
+        }
+
+        // The chunk's noise height at (x, z), carried on past its edges as the HS block carries it.
+        float NoiseHeight(int chunkIndex, int x, int z)
+        {
+            float amp = 1;
+            float noiseV = verticalNoiseScales[chunkIndex];
+            float height = 0;
+
+            for (int i = 0; i < octaves[chunkIndex]; i++)
+            {
+                float noiseH = (x + 100000 * positions[chunkIndex].x) / noiseScales[chunkIndex] * amp;
+                float noiseZ = (z + 100000 * positions[chunkIndex].y) / noiseScales[chunkIndex] * amp;
+                height += ((Mathf.PerlinNoise(noiseH, noiseZ) * 2 - 1) * noiseV);
+
+                noiseV *= persistances[chunkIndex];
+                amp *= lacunarities[chunkIndex];
+            }
+            return height + heightOffsets[chunkIndex];
         }
 
     }

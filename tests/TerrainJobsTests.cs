@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using StandIn;
 using Unity.Collections;
@@ -51,6 +52,46 @@ public class TerrainJobsTests
 		Engine.Run(20 * 34);
 		Assert.Equal(680, scene.player.transform.position.z, 2);
 		AssertTerrainOnGrid(scene, 0, 20);
+	}
+
+	// The 25 meshes cover every point of the 1-unit grid over the 3 x 3 area once, with one height where they meet.
+	private static void AssertSurfaceClosed(TerrainJobsScene scene, int chunkSize, int sewSize)
+	{
+		int side = 3 * chunkSize + 2 * (sewSize - 2);
+		Vector3 corner = ChunkMesh("Terrain Chunk 0").vertices[0];
+		Dictionary<(float, float), float> heights = new Dictionary<(float, float), float>();
+		foreach (MeshFilter chunk in scene.surface.GetComponentsInChildren<MeshFilter>())
+		{
+			foreach (Vector3 v in chunk.mesh.vertices)
+			{
+				Assert.InRange(v.x - corner.x, 0, side - 1);
+				Assert.InRange(v.z - corner.z, 0, side - 1);
+				if (heights.TryGetValue((v.x, v.z), out float height))
+				{
+					Assert.Equal(height, v.y, 0.01f);
+				}
+				heights[(v.x, v.z)] = v.y;
+			}
+		}
+		Assert.Equal(side * side, heights.Count);
+	}
+
+	[Theory]
+	[InlineData(32, 4)]
+	[InlineData(16, 3)]
+	public void SurfaceGenerator2SewsItsChunksWithoutHolesOrSteps(int chunkSize, int sewSize)
+	{
+		TerrainJobsScene scene = TerrainJobsScene.Build();
+		scene.surface.chunkSize = chunkSize;
+		scene.surface.sewSizeX = sewSize;
+		scene.surface.sewSizeZ = sewSize;
+		Engine.Run(1);
+		AssertSurfaceClosed(scene, chunkSize, sewSize);
+
+		Engine.Hold(KeyCode.W);
+		Engine.Run(2 * (chunkSize + sewSize - 2));
+		Assert.True(ChunkMesh("Terrain Chunk 0").vertices[0].z > 0);
+		AssertSurfaceClosed(scene, chunkSize, sewSize);
 	}
 
 	[Fact]
