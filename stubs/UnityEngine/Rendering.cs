@@ -207,7 +207,6 @@ namespace UnityEngine.Rendering
 {
 	public enum IndexFormat
 	{
-		UInt16,
 		UInt32
 	}
 }
