@@ -53,7 +53,7 @@ public class TerrainScene
 
 		GameObject lightObject = new GameObject("Player Light");
 		scene.light = lightObject.AddComponent<Light>();
-		lightObject.AddComponent<FollowPlayerLight>().player = scene.player;
+		lightObject.AddComponent<FollowPlayer>().player = scene.player;
 		return scene;
 	}
 

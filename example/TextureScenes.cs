@@ -13,10 +13,10 @@ public static class TextureScenes
 		return plane;
 	}
 
-	public static BiomeMapTextureGenerator BiomeTexture()
+	public static BiomeDemoTexture BiomeTexture()
 	{
 		Engine.Reset();
-		BiomeMapTextureGenerator generator = new GameObject("Biome Map").AddComponent<BiomeMapTextureGenerator>();
+		BiomeDemoTexture generator = new GameObject("Biome Map").AddComponent<BiomeDemoTexture>();
 		generator.textureRenderer = Plane();
 		generator.width = 256;
 		generator.height = 128;
@@ -42,7 +42,7 @@ public static class TextureScenes
 
 	public static void RunBiomeTexture()
 	{
-		BiomeMapTextureGenerator generator = BiomeTexture();
+		BiomeDemoTexture generator = BiomeTexture();
 		foreach (float scale in new[] { 20f, 35f })
 		{
 			generator.scale = scale;

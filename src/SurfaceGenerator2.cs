@@ -113,7 +113,7 @@ public class SurfaceGenerator2 : MonoBehaviour
         {
             for (int j = -sqrt / 2; j <= sqrt / 2; j++)
             {
-                positions[index] = new Vector2(i, j);
+                positions[index] = new Vector2(previousPlayerCoords.x + i, previousPlayerCoords.y + j);
 
                 float biome = Mathf.PerlinNoise((positions[index].x + 20) / biomeScale, (positions[index].y) / biomeScale);
 
@@ -217,6 +217,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                 NativeSlice<Vector3> vSlice = new NativeSlice<Vector3>(vsVertices, (meshIndex - (chunkRenderSize + sqrt * (sqrt - 1))) * chunkSize * sewSizeZ, chunkSize * sewSizeZ);
                 mesh.vertices = vSlice.ToArray();
                 mesh.triangles = vsTriangles.ToArray();
+                mesh.RecalculateNormals();
                 meshRenderers[meshIndex].GetComponent<MeshFilter>().mesh = mesh;
             }
             else
@@ -225,6 +226,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                 NativeSlice<Vector3> dSlice = new NativeSlice<Vector3>(dsVertices, (meshIndex - (chunkRenderSize + sqrt * (sqrt - 1) + sqrt * (sqrt - 1))) * sewSizeX * sewSizeZ, sewSizeX * sewSizeZ);
                 mesh.vertices = dSlice.ToArray();
                 mesh.triangles = dsTriangles.ToArray();
+                mesh.RecalculateNormals();
                 meshRenderers[meshIndex].GetComponent<MeshFilter>().mesh = mesh;
             }
 
@@ -253,6 +255,7 @@ public class SurfaceGenerator2 : MonoBehaviour
             //Setting meshes for each chunk
             for (int index = 0; index < chunkRenderSize + sqrt * (sqrt - 1) + sqrt * (sqrt - 1) + (sqrt - 1) * (sqrt - 1); index++)
             {
+                Destroy(meshRenderers[index].GetComponent<MeshFilter>().sharedMesh);
                 if (index < chunkRenderSize)
                 {
                     Mesh mesh = new Mesh();
@@ -289,6 +292,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                     NativeSlice<Vector3> vSlice = new NativeSlice<Vector3>(vsVertices, (index - (chunkRenderSize + sqrt * (sqrt - 1))) * chunkSize * sewSizeZ, chunkSize * sewSizeZ);
                     mesh.vertices = vSlice.ToArray();
                     mesh.triangles = vsTriangles.ToArray();
+                    mesh.RecalculateNormals();
                     meshRenderers[index].GetComponent<MeshFilter>().mesh = mesh;
                 }
                 else
@@ -297,6 +301,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                     NativeSlice<Vector3> dSlice = new NativeSlice<Vector3>(dsVertices, (index - (chunkRenderSize + sqrt * (sqrt - 1) + sqrt * (sqrt - 1))) * sewSizeX * sewSizeZ, sewSizeX * sewSizeZ);
                     mesh.vertices = dSlice.ToArray();
                     mesh.triangles = dsTriangles.ToArray();
+                    mesh.RecalculateNormals();
                     meshRenderers[index].GetComponent<MeshFilter>().mesh = mesh;
                 }
 
@@ -460,7 +465,7 @@ public class SurfaceGenerator2 : MonoBehaviour
         }
         else
         {
-            chunkCoord.x = ((int)pos.x - chunkSize / 2 - sewSizeX / 2) / (chunkSize + sewSizeX - 2);
+            chunkCoord.x = ((int)pos.x - chunkSize / 2 + 1 - sewSizeX / 2) / (chunkSize + sewSizeX - 2);
         }
 
         if (pos.z >= -chunkSize / 2 + 1 - sewSizeZ / 2)
@@ -469,7 +474,7 @@ public class SurfaceGenerator2 : MonoBehaviour
         }
         else
         {
-            chunkCoord.y = ((int)pos.z - chunkSize / 2 - sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
+            chunkCoord.y = ((int)pos.z - chunkSize / 2 + 1 - sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
         }
         return chunkCoord;
     }
@@ -611,6 +616,10 @@ public class SurfaceGenerator2 : MonoBehaviour
     }
     private void OnDrawGizmos()
     {
+        if (meshRenderers == null)
+        {
+            return;
+        }
         int sqrt = (int)System.Math.Sqrt(chunkRenderSize);
         for (int i = 0; i < meshRenderers[sqrt * sqrt].GetComponent<MeshFilter>().mesh.vertexCount; i++)
         {
@@ -761,7 +770,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                 posX = positions[chunkIndex].x * (chunkSize - 1) + chunkSize / 2 + x + positions[chunkIndex].x * (sewSizeX - 1);
                 posZ = positions[chunkIndex].y * (chunkSize - 1) - chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1) + 1;
 
-                float t = (float)x / (float)(sewSizeX - 1);
+                float t = (float)x / (float)System.Math.Max(sewSizeX - 1, 1);
                 float interperlatedHeight = (1 - t) * leftHeight + t * rightHeight;
                 hSlice = x * chunkSize + z;
                 tVertIndex = chunkIndex * chunkSize * sewSizeX + hSlice;
@@ -795,7 +804,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                 posX = x + (sewSizeX + chunkSize - 2) * positions[chunkIndex].x - (chunkSize / 2 - 1);
                 posZ = positions[chunkIndex].y * (chunkSize - 1) + chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1);
 
-                float t = (float)z / (float)(sewSizeZ - 1);
+                float t = (float)z / (float)System.Math.Max(sewSizeZ - 1, 1);
                 vsVertices[index] = new Vector3(posX, (1 - t) * bottomHeight + t * topHeight, posZ);
 
                 if (chunk == 0)
@@ -820,14 +829,14 @@ public class SurfaceGenerator2 : MonoBehaviour
                 x = index / sewSizeZ % sewSizeX;
                 z = index % sewSizeZ;
 
-                float tX = (float)x / (float)(sewSizeX - 1);
+                float tX = (float)x / (float)System.Math.Max(sewSizeX - 1, 1);
                 float bottomHeight = (1 - tX) * NoiseHeight(chunkIndex, x + (chunkSize - 1), z + (chunkSize - 1)) + tX * NoiseHeight(chunkIndex + sqrt, x - (sewSizeX - 1), z + (chunkSize - 1));
                 float topHeight = (1 - tX) * NoiseHeight(chunkIndex + 1, x + (chunkSize - 1), z - (sewSizeZ - 1)) + tX * NoiseHeight(chunkIndex + sqrt + 1, x - (sewSizeX - 1), z - (sewSizeZ - 1));
 
                 posX = positions[chunkIndex].x * (chunkSize - 1) + chunkSize / 2 + x + positions[chunkIndex].x * (sewSizeX - 1);
                 posZ = positions[chunkIndex].y * (chunkSize - 1) + chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1);
 
-                float t = (float)z / (float)(sewSizeZ - 1);
+                float t = (float)z / (float)System.Math.Max(sewSizeZ - 1, 1);
                 dsVertices[index] = new Vector3(posX, (1 - t) * bottomHeight + t * topHeight, posZ);
 
                 if (chunk == 0)

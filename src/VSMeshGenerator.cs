@@ -133,7 +133,7 @@ public class VSMeshGenerator : MonoBehaviour
             var i = index / sewSizeZ;
             var j = index % sewSizeZ;
 
-            var w = 1 - ((float)j / (sewSizeZ - 1));
+            var w = 1 - ((float)j / System.Math.Max(sewSizeZ - 1, 1));
             var h = bottomChunkHeightMap[index] * w + topChunkHeightMap[index] * (1 - w);
 
             // Depende de si es izquierda/derecha | arriba/abajo | inferior izq... o superior der...

@@ -5,7 +5,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-6: the terrain scene (SurfaceGenerator with its sewing strips, PlayerControls, CameraControls, FollowPlayerLight).
+// Jobs 1-6: the terrain scene (SurfaceGenerator with its sewing strips, PlayerControls, CameraControls, FollowPlayer).
 public class TerrainTests
 {
 	private const float Step = 60 * Engine.DeltaTime;
@@ -88,7 +88,7 @@ public class TerrainTests
 	}
 
 	[Fact]
-	public void WalkingFortyChunksKeepsThePlayerOverActiveMeshesAndWalkingBackShowsTheOldChunks()
+	public void WalkingFortyChunksKeepsThePlayerOverActiveMeshesAndWalkingBackShowsTheOldChunksAndAJumpBuildsTheNewOnes()
 	{
 		TerrainScene scene = Started();
 		GameObject start = Chunk("Terrain", 0, 0);
@@ -107,6 +107,10 @@ public class TerrainTests
 		Walk(scene, KeyCode.W, 40 * 34);
 		Assert.Contains(scene.ActiveChunks(), chunk => chunk.gameObject.name == "Terrain Chunk (-40, 0)");
 		Assert.False(start.activeSelf);
+
+		scene.player.transform.position = new Vector3(0, 120, -10 * 34);
+		Engine.Run(1);
+		Assert.Contains(scene.ActiveChunks(), chunk => chunk.gameObject.name == "Terrain Chunk (0, -10)");
 	}
 
 	// Chunk (0, 0) samples the biome noise at (0, 0), which is 0.5; the thresholds pick its biome.

@@ -22,7 +22,7 @@ public class TextureTests
 	[Fact]
 	public void BiomeTextureColoursEachPixelByItsBiomeAndRedrawsOnceWhenTheScaleChanges()
 	{
-		BiomeMapTextureGenerator generator = TextureScenes.BiomeTexture();
+		BiomeDemoTexture generator = TextureScenes.BiomeTexture();
 		Engine.Run(2);
 		Texture2D texture = Drawn(generator.textureRenderer);
 

@@ -1,4 +1,4 @@
-// Stands in for Unity's inspector API (UnityEditor.Editor, CustomEditor, EditorGUILayout and GUILayout.Button).
+// Stands in for Unity's inspector API (UnityEditor.Editor, CustomEditor, Undo, EditorGUILayout and GUILayout.Button).
 // A field hands back the value it is given unless StandIn.Engine.Type put a value into the field with that label;
 // a button is true once after StandIn.Engine.Click pressed its label.
 using System;
@@ -36,6 +36,14 @@ namespace UnityEditor
 			Editor editor = (Editor)Activator.CreateInstance(editorType);
 			editor.target = targetObject;
 			return editor;
+		}
+	}
+
+	// The stand-in keeps no undo history and saves no scene: recording an object changes nothing here.
+	public static class Undo
+	{
+		public static void RecordObject(UnityEngine.Object objectToUndo, string name)
+		{
 		}
 	}
 

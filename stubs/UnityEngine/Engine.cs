@@ -140,6 +140,10 @@ namespace StandIn
 					Send(component, "OnDestroy");
 					component.destroyed = true;
 				}
+				else if (!(toDestroy[i] is Component))
+				{
+					toDestroy[i].destroyed = true;
+				}
 			}
 			toDestroy.Clear();
 			Time.time += DeltaTime;

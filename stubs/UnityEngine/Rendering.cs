@@ -14,7 +14,16 @@ namespace UnityEngine
 		public Vector3[] vertices
 		{
 			get => (Vector3[])vertexArray.Clone();
-			set => vertexArray = (Vector3[])value.Clone();
+			set
+			{
+				// As the engine does, vertices fewer than the triangles reference are refused and the mesh keeps its old ones.
+				if (triangleArray.Length > 0 && System.Linq.Enumerable.Max(triangleArray) >= value.Length)
+				{
+					Debug.LogError("Mesh.vertices: " + value.Length + " vertices are too few for the triangles the mesh holds.");
+					return;
+				}
+				vertexArray = (Vector3[])value.Clone();
+			}
 		}
 
 		public int[] triangles
@@ -24,6 +33,12 @@ namespace UnityEngine
 		}
 
 		public int vertexCount => vertexArray.Length;
+
+		public void Clear()
+		{
+			vertexArray = new Vector3[0];
+			triangleArray = new int[0];
+		}
 
 		// Normals only serve drawing, which the stand-in does not do.
 		public void RecalculateNormals()
@@ -40,6 +55,8 @@ namespace UnityEngine
 			get => ownMesh ??= new Mesh();
 			set => ownMesh = value;
 		}
+
+		public Mesh sharedMesh => ownMesh;
 
 		internal override Component Clone()
 		{

@@ -7,6 +7,7 @@ public class PerlinNoiseTextureGenerator : MonoBehaviour
     public Renderer textureRenderer;
     public float scale;
     private float currentScale;
+    private Texture2D texture;
 
     // Start is called before the first frame update
     void Start()
@@ -26,7 +27,8 @@ public class PerlinNoiseTextureGenerator : MonoBehaviour
 
     private void GenerateTexture()
     {
-        Texture2D texture = new Texture2D(width, height);
+        Destroy(texture);
+        texture = new Texture2D(width, height);
         Color[] pixels = new Color[width * height];
 
         for (int x = 0; x < width; x++)

@@ -160,6 +160,12 @@ public class SurfaceGenerator : MonoBehaviour
 	{
 		Vector2 currentPlayerCoords = PositionToChunkCoord(player.transform.position);
 
+		if (previousPlayerCoords != currentPlayerCoords)
+        {
+			previousPlayerCoords = PositionToChunkCoord(player.transform.position);
+			UpdateVisibleChunks();
+		}
+
 		switch (currentTerrainChunks[currentPlayerCoords].GetComponent<TerrainMeshGenerator>().GetBiome())
         {
 			case TerrainMeshGenerator.Biome.PLAINS:
@@ -218,12 +224,6 @@ public class SurfaceGenerator : MonoBehaviour
 					waterBiomeThreshold -= biomeChangeSpeed * Time.deltaTime * waterBiomeThreshold;
 				}
 				break;
-		}
-
-		if (previousPlayerCoords != currentPlayerCoords)
-        {
-			previousPlayerCoords = PositionToChunkCoord(player.transform.position);
-			UpdateVisibleChunks();
 		}
 	}
 	private void UpdateVisibleChunks()
@@ -379,7 +379,7 @@ public class SurfaceGenerator : MonoBehaviour
 		}
 		else
 		{
-			position.x = ((int)pos.x - chunkSize / 2 - sewSizeX / 2) / (chunkSize + sewSizeX - 2);
+			position.x = ((int)pos.x - chunkSize / 2 + 1 - sewSizeX / 2) / (chunkSize + sewSizeX - 2);
 		}
 
 		if (pos.z >= -chunkSize / 2 + 1 - sewSizeZ / 2)
@@ -388,7 +388,7 @@ public class SurfaceGenerator : MonoBehaviour
 		}
 		else
 		{
-			position.y = ((int)pos.z - chunkSize / 2 - sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
+			position.y = ((int)pos.z - chunkSize / 2 + 1 - sewSizeZ / 2) / (chunkSize + sewSizeZ - 2);
 		}
 
 		return position;

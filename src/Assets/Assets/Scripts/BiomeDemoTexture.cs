@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class BiomeMapTextureGenerator : MonoBehaviour {
+public class BiomeDemoTexture : MonoBehaviour {
 
 	public Renderer textureRenderer;
 	public int width, height;
@@ -11,8 +11,11 @@ public class BiomeMapTextureGenerator : MonoBehaviour {
 	[Range (0, 1)]
 	public float mountainsThreshold;
 
+	private Texture2D texture;
+
 	public void DrawNoiseMap(float[,] noiseMap) {
-		Texture2D texture = new Texture2D (width, height);
+		Destroy (texture);
+		texture = new Texture2D (width, height);
 
 		Color[] colorMap = new Color[width * height];
 		for (int i = 0; i < width; i++) {

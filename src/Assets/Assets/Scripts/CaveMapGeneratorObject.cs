@@ -18,7 +18,7 @@ public class CaveMapGeneratorObject : MonoBehaviour {
 
 	void Start() {
 		if (useRandomSeed) {
-			seed = Time.time.ToString();
+			seed = Time.realtimeSinceStartup.ToString();
 		}
 
 		if (!use3D) {
@@ -39,7 +39,7 @@ public class CaveMapGeneratorObject : MonoBehaviour {
 		mapGen.randomFillPercent = randomFillPercentage;
 		mapGen.smoothing = smoothing;
 		if (useRandomSeed) {
-			mapGen.seed = Time.time.ToString();
+			mapGen.seed = Time.realtimeSinceStartup.ToString();
 		} else {
 			mapGen.seed = seed;
 		}

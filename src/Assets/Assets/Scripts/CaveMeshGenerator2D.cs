@@ -100,6 +100,7 @@ public class CaveMeshGenerator2D : CaveMeshGenerator {
 		BuildTriangles ();
 
 		mesh = GetComponent<MeshFilter> ().mesh;
+		mesh.Clear ();
 		mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 		mesh.vertices = vs.ToArray ();
 		mesh.triangles = triangles.ToArray ();

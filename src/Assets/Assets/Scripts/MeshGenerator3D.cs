@@ -17,6 +17,7 @@ public class MeshGenerator3D : CaveMeshGenerator {
 		BuildCubes ();
 
 		mesh = GetComponent<MeshFilter>().mesh;
+		mesh.Clear();
 		mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 		mesh.vertices = vs.ToArray();
 		mesh.triangles = triangles.ToArray ();

@@ -10,6 +10,7 @@ public class MapGeneratorEditor : Editor {
 
 
 		CaveMapGenerator2D mapGen = (CaveMapGenerator2D)target;
+		Undo.RecordObject (mapGen, "Edit Cave Map Generator");
 
 		mapGen.width = EditorGUILayout.IntField ("Width", mapGen.width);
 		mapGen.height = EditorGUILayout.IntField ("Height", mapGen.height);

@@ -35,8 +35,8 @@ public class DSMeshGenerator : MonoBehaviour
 
 
             // For edges of our chunck we need new calculations (interpolation) 
-            float bl = 1 - u / (sewSizeX - 1f);
-            float tl = 1 - v / (sewSizeZ - 1f);
+            float bl = 1 - u / System.Math.Max(sewSizeX - 1f, 1f);
+            float tl = 1 - v / System.Math.Max(sewSizeZ - 1f, 1f);
 
             // interpolating top, then bottom    
             float bottomHD = bl * bottomLeftHM[index] + (1 - bl) * bottomRightHM[index];

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 
-public class FollowPlayerLight : MonoBehaviour
+public class FollowPlayer : MonoBehaviour
 {
     public PlayerControls player;
 

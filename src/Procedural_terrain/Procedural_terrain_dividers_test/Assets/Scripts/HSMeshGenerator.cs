@@ -28,7 +28,7 @@ public class HSMeshGenerator : MonoBehaviour
 
             // Controls how much is left chunk and how much is right
             // it will be 100% of light and 0% at eh end
-            float lrlerp = 1 - u / (sewSizeX - 1f);
+            float lrlerp = 1 - u / System.Math.Max(sewSizeX - 1f, 1f);
 
             float level = lrlerp * leftChunkHeightMap[index] + (1 - lrlerp) * rightChunkHeightMap[index];
 

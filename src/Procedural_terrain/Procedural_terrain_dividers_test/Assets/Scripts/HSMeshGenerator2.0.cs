@@ -33,11 +33,11 @@ public class HSMeshGenerator2 : MonoBehaviour
 
 
             // Need fractionals otherwise they will not fit
-            float lrlerp = 1 - u / (sewSizeX - 1f);
+            float lrlerp = 1 - u / System.Math.Max(sewSizeX - 1f, 1f);
             float level = lrlerp * leftChunkHeightMap[index] + (1 - lrlerp) * rightChunkHeightMap[index];
 
             // fractional, in case chunk is not int and height map is some sort of different size than mesh resolution
-            float fractionalX = sewSizeX / (sewSizeX - 1f);
+            float fractionalX = sewSizeX / System.Math.Max(sewSizeX - 1f, 1f);
 
 
             // Calculating position of x and y
