@@ -1,6 +1,7 @@
 // Stands in for Unity's meshes, materials, textures and the scene's render components.
 // Nothing is drawn: these keep the data that the scripts hand to the engine.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -17,7 +18,7 @@ namespace UnityEngine
 			set
 			{
 				// As the engine does, vertices fewer than the triangles reference are refused and the mesh keeps its old ones.
-				if (triangleArray.Length > 0 && System.Linq.Enumerable.Max(triangleArray) >= value.Length)
+				if (triangleArray.Length > 0 && triangleArray.Max() >= value.Length)
 				{
 					Debug.LogError("Mesh.vertices: " + value.Length + " vertices are too few for the triangles the mesh holds.");
 					return;
