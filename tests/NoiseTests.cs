@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Job 14: Noise.GenerateNoiseMap and Noise.GenerateBiomeMap.
+// Noise.GenerateNoiseMap and Noise.GenerateBiomeMap.
 public class NoiseTests
 {
 	[Fact]

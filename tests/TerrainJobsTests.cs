@@ -6,7 +6,7 @@ using Unity.Jobs;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7, 15, 16, 17: SurfaceGenerator2 and the public job structs.
+// SurfaceGenerator2 and the public job structs.
 public class TerrainJobsTests
 {
 	private static Mesh ChunkMesh(string name) => Engine.Objects.Single(o => o.name == name).GetComponent<MeshFilter>().mesh;

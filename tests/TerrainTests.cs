@@ -5,7 +5,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-6: the terrain scene (SurfaceGenerator with its sewing strips, PlayerControls, CameraControls, FollowPlayer).
+// The terrain scene (SurfaceGenerator with its sewing strips, PlayerControls, CameraControls, FollowPlayer).
 public class TerrainTests
 {
 	private const float Step = 60 * Engine.DeltaTime;
@@ -131,7 +131,7 @@ public class TerrainTests
 			surface.waterBiomeThreshold = water;
 		});
 
-		float Moved(float threshold, int move) => move > 0 ? threshold + 0.01f * Engine.DeltaTime * (1 - threshold) : move < 0 ? threshold - 0.01f * Engine.DeltaTime * threshold : threshold;
+		float Moved(float threshold, int move) => move > 0 ? threshold + scene.surface.biomeChangeSpeed * Engine.DeltaTime * (1 - threshold) : move < 0 ? threshold - scene.surface.biomeChangeSpeed * Engine.DeltaTime * threshold : threshold;
 		Assert.Equal(biome, Chunk("Terrain", 0, 0).GetComponent<TerrainMeshGenerator>().GetBiome());
 		Assert.Equal(Moved(hills, hillsMove), scene.surface.hillsBiomeThreshold, 6);
 		Assert.Equal(Moved(mountain, mountainMove), scene.surface.mountainBiomeThreshold, 6);

@@ -2,7 +2,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12-13: the biome map texture and the Perlin noise texture, on a texture that is not square.
+// The biome map texture and the Perlin noise texture, on a texture that is not square.
 public class TextureTests
 {
 	private static Texture2D Drawn(Renderer plane) => (Texture2D)plane.sharedMaterial.mainTexture;
