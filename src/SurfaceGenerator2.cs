@@ -770,7 +770,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                 posX = positions[chunkIndex].x * (chunkSize - 1) + chunkSize / 2 + x + positions[chunkIndex].x * (sewSizeX - 1);
                 posZ = positions[chunkIndex].y * (chunkSize - 1) - chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1) + 1;
 
-                float t = (float)x / (float)System.Math.Max(sewSizeX - 1, 1);
+                float t = (float)x / System.Math.Max(sewSizeX - 1, 1);
                 float interperlatedHeight = (1 - t) * leftHeight + t * rightHeight;
                 hSlice = x * chunkSize + z;
                 tVertIndex = chunkIndex * chunkSize * sewSizeX + hSlice;
@@ -804,7 +804,7 @@ public class SurfaceGenerator2 : MonoBehaviour
                 posX = x + (sewSizeX + chunkSize - 2) * positions[chunkIndex].x - (chunkSize / 2 - 1);
                 posZ = positions[chunkIndex].y * (chunkSize - 1) + chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1);
 
-                float t = (float)z / (float)System.Math.Max(sewSizeZ - 1, 1);
+                float t = (float)z / System.Math.Max(sewSizeZ - 1, 1);
                 vsVertices[index] = new Vector3(posX, (1 - t) * bottomHeight + t * topHeight, posZ);
 
                 if (chunk == 0)
@@ -829,14 +829,14 @@ public class SurfaceGenerator2 : MonoBehaviour
                 x = index / sewSizeZ % sewSizeX;
                 z = index % sewSizeZ;
 
-                float tX = (float)x / (float)System.Math.Max(sewSizeX - 1, 1);
+                float tX = (float)x / System.Math.Max(sewSizeX - 1, 1);
                 float bottomHeight = (1 - tX) * NoiseHeight(chunkIndex, x + (chunkSize - 1), z + (chunkSize - 1)) + tX * NoiseHeight(chunkIndex + sqrt, x - (sewSizeX - 1), z + (chunkSize - 1));
                 float topHeight = (1 - tX) * NoiseHeight(chunkIndex + 1, x + (chunkSize - 1), z - (sewSizeZ - 1)) + tX * NoiseHeight(chunkIndex + sqrt + 1, x - (sewSizeX - 1), z - (sewSizeZ - 1));
 
                 posX = positions[chunkIndex].x * (chunkSize - 1) + chunkSize / 2 + x + positions[chunkIndex].x * (sewSizeX - 1);
                 posZ = positions[chunkIndex].y * (chunkSize - 1) + chunkSize / 2 + z + positions[chunkIndex].y * (sewSizeZ - 1);
 
-                float t = (float)z / (float)System.Math.Max(sewSizeZ - 1, 1);
+                float t = (float)z / System.Math.Max(sewSizeZ - 1, 1);
                 dsVertices[index] = new Vector3(posX, (1 - t) * bottomHeight + t * topHeight, posZ);
 
                 if (chunk == 0)

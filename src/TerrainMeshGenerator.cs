@@ -251,7 +251,7 @@ public class TerrainMeshGenerator : MonoBehaviour
         public void Execute(int index)
         {
             //Depende de si es izquierda/derecha | arriba/abajo | inferior izq... o superior der...
-            verticesResult[index] = new Vector3(((int)(index / chunkSize)) + (sewSizeX + chunkSize - 2) * position.x - (chunkSize / 2 - 1), heightMap[index], (index % chunkSize) + (sewSizeZ + chunkSize - 2) * position.y - (chunkSize / 2 - 1));
+            verticesResult[index] = new Vector3((index / chunkSize) + (sewSizeX + chunkSize - 2) * position.x - (chunkSize / 2 - 1), heightMap[index], (index % chunkSize) + (sewSizeZ + chunkSize - 2) * position.y - (chunkSize / 2 - 1));
         }
     }
 
@@ -264,7 +264,7 @@ public class TerrainMeshGenerator : MonoBehaviour
         {
             if (((index + 1) % chunkSize) != 0)
             {
-                var index6 = (6 * index - 6 * (int)(index / chunkSize));
+                var index6 = (6 * index - 6 * (index / chunkSize));
 
                 trianglesResult[index6 + 0] = index;
                 trianglesResult[index6 + 1] = index + 1;

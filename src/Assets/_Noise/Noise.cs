@@ -48,8 +48,8 @@ public static class Noise
         {
 			for(int y = 0; y < height; y++)
             {
-				float xCoord = (float)x / scale;
-				float yCoord = (float)y / scale;
+				float xCoord = x / scale;
+				float yCoord = y / scale;
 				float sample = Mathf.PerlinNoise(xCoord, yCoord);
 				biomeMap[x, y] = sample;
 			}

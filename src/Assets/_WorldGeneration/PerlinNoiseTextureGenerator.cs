@@ -35,7 +35,7 @@ public class PerlinNoiseTextureGenerator : MonoBehaviour
         {
             for (int y = 0; y < height; y++)
             {
-                float sample = Mathf.PerlinNoise((float)x / scale, (float)y / scale);
+                float sample = Mathf.PerlinNoise(x / scale, y / scale);
                 pixels[y * width + x] = new Color(sample, sample, sample);
             }
         }
