@@ -446,8 +446,6 @@ public class SurfaceGenerator2 : MonoBehaviour
     {
         int sqrt = (int)System.Math.Sqrt(chunkRenderSize);
 
-        Mesh hsChunk = meshRenderers[sqrt * sqrt].GetComponent<MeshFilter>().mesh;
-
         Debug.Log(meshRenderers[0].GetComponent<MeshFilter>().mesh.vertices[0]);
         Debug.Log(meshRenderers[sqrt * sqrt].GetComponent<MeshFilter>().mesh.vertices[0]);
     }
@@ -482,9 +480,7 @@ public class SurfaceGenerator2 : MonoBehaviour
     {
         if (currentTerrainChunks.ContainsKey(chunkPos))
         {
-            float[] Height = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsLeft();
-            
-            return Height;
+            return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsLeft();
         }
         else
         {
@@ -523,9 +519,7 @@ public class SurfaceGenerator2 : MonoBehaviour
     {
         if (currentTerrainChunks.ContainsKey(chunkPos))
         {
-            float[] Height = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsRight();
-         
-            return Height;
+            return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsRight();
         }
         else
         {
@@ -537,9 +531,7 @@ public class SurfaceGenerator2 : MonoBehaviour
     {
         if (currentTerrainChunks.ContainsKey(chunkPos))
         {
-            float[] Height = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsBottom();
-
-            return Height;
+            return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsBottom();
         }
         else
         {
@@ -551,9 +543,7 @@ public class SurfaceGenerator2 : MonoBehaviour
     {
         if (currentTerrainChunks.ContainsKey(chunkPos))
         {
-            float[] Height = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsTop();
-            
-            return Height;
+            return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsTop();
         }
         else
         {

@@ -140,14 +140,12 @@ public class TerrainMeshGenerator : MonoBehaviour
 
     public float[] GetChunksInfoAsLeft()
     {
-        var heightMap = Noise.GenerateNoiseMap(
+        return Noise.GenerateNoiseMap(
             sewSizeX, chunkSize,
 
             noiseScale, verticalNoiseScale,
             (position.x * (chunkSize - 1)) + position.x * sewSizeX + chunkSize / 2, (position.y * (chunkSize - 1)) + position.y * sewSizeZ - chunkSize / 2 + 1, //Posición + el lateral izquierdo de cada chunk
             octaves, persistance, lacunarity, heightOffset);
-
-        return heightMap;
     }
 
     public float[] GetChunksInfoAsRight()
@@ -182,14 +180,12 @@ public class TerrainMeshGenerator : MonoBehaviour
 
     public float[] GetChunksInfoAsBottomLeft()
     {
-        var heightMap = Noise.GenerateNoiseMap(
+        return Noise.GenerateNoiseMap(
             sewSizeX, sewSizeZ,
             
             noiseScale, verticalNoiseScale,
             (position.x * (chunkSize - 1)) + position.x * sewSizeX + chunkSize / 2, (position.y * (chunkSize - 1)) + position.y * sewSizeZ + chunkSize / 2, //Posición + el lateral izquierdo de cada chunk
             octaves, persistance, lacunarity, heightOffset);
-
-        return heightMap;
     }
 
     public float[] GetChunksInfoAsTopLeft()

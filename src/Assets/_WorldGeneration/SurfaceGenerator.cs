@@ -398,8 +398,7 @@ public class SurfaceGenerator : MonoBehaviour
     {
 		if (currentTerrainChunks.ContainsKey(chunkPos))
         {
-			float[] chunkInfo = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsLeft();
-			return chunkInfo;
+			return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsLeft();
 		}
 		else
         {
@@ -438,8 +437,7 @@ public class SurfaceGenerator : MonoBehaviour
 	{
 		if (currentTerrainChunks.ContainsKey(chunkPos))
 		{
-			float[] chunkInfo = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsRight();
-			return chunkInfo;
+			return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsRight();
 		}
 		else
 		{
@@ -452,8 +450,7 @@ public class SurfaceGenerator : MonoBehaviour
 	{
 		if (currentTerrainChunks.ContainsKey(chunkPos))
 		{
-			float[] chunkInfo = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsBottom();
-			return chunkInfo;
+			return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsBottom();
 		}
 		else 
 		{
@@ -466,8 +463,7 @@ public class SurfaceGenerator : MonoBehaviour
 	{
 		if (currentTerrainChunks.ContainsKey(chunkPos))
 		{
-			float[] chunkInfo = currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsTop();
-			return chunkInfo;
+			return currentTerrainChunks[chunkPos].GetComponent<TerrainMeshGenerator>().GetChunksInfoAsTop();
 		}
 		else
         {
